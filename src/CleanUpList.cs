@@ -7,6 +7,8 @@ using System.Diagnostics;
 using System.ServiceProcess;
 using Obrotro.Ica.Tools.IcaConfiguration.Logging;
 using Obrotro.Ica.Tools.IcaConfiguration.PInvoke;
+using Registry = Microsoft.Win32.Registry;
+using RegistryKey = Microsoft.Win32.RegistryKey;
 
 namespace Obrotro.Ica.Tools.IcaConfiguration
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 
 using Obrotro.Ica.Tools.PresentationModel;
-using Obrotro.Ica.Tools.PresentationModel.Collections;
 
 namespace Obrotro.Ica.Tools.IcaConfiguration
 {

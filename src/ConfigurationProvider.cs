@@ -8,7 +8,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Runtime.InteropServices;
 using System.Web.Security;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.TeamFoundation.Build.Common;
 using Microsoft.TeamFoundation.Common;
 using System.Threading;

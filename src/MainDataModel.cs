@@ -18,8 +18,7 @@ using Obrotro.Ica.Tools.IcaConfiguration.Logging;
 using Obrotro.Ica.Tools.IcaConfiguration.PInvoke;
 using Obrotro.Ica.Tools.IcaConfiguration.Utils;
 using Obrotro.Ica.Tools.PresentationModel;
-using Obrotro.Ica.Tools.PresentationModel.Collections;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.Ica.Tools.IcaConfiguration
 {

@@ -30,6 +30,11 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
     public enum OS
     {
         Unknown = 0,
+        /// <summary>
+        /// Same value as Unknown: ConfigurationProvider.OSVersion reads it as "not yet queried",
+        /// and GetVersionEx answers it for a version it does not map.
+        /// </summary>
+        UnSupportedOS = 0,
         Windows2000 = 1,
         Windows2000Server = 2,
         WindowsXP = 3,
@@ -41,5 +46,13 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
         Windows7 = 9,
         Windows8 = 10,
         Windows8Server = 11
+    }
+
+    /// <summary>
+    /// Values of the ProductInstalled registry value; IsIcaInstalled compares it with ICA.
+    /// </summary>
+    public enum Product
+    {
+        ICA = 1
     }
 }

@@ -4,6 +4,13 @@ using System.Linq.Expressions;
 namespace Obrotro.Ica.Tools.IcaConfiguration.Logging
 {
   /// <summary>
+  /// This interface represents a function logger: disposing it writes the end entry of the logged function.
+  /// </summary>
+  public interface IFunctionLogger : IDisposable
+  {
+  }
+
+  /// <summary>
   /// This interface represents a function logger that carries the return value of the logged function.
   /// </summary>
   public interface IFunctionLogger<T> : IFunctionLogger, IDisposable

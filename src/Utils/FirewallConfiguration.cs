@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using Obrotro.Ica.Tools.IcaConfiguration.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 using Net = Microsoft.TeamFoundation.Common;
 using BuildNet = Microsoft.TeamFoundation.Build.Common;
 
@@ -64,7 +64,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
             get
             {
                 bool result;
-                using (var logger = _logger.LogFunction<bool>(ClassName))
+                using (var logger = _logger.LogFunction<bool>(ClassName, "IsFirewallEnabled"))
                 {
                     try
                     {
@@ -103,7 +103,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
             get
             {
                 bool result = false;
-                using (var logger = _logger.LogFunction<bool>(ClassName))
+                using (var logger = _logger.LogFunction<bool>(ClassName, "IsFirewallServiceRunning"))
                 {
                     result = logger.ReturnValue = WindowsService.IsServiceRunning(WindowsFirewallServiceName);
                 }

@@ -7,7 +7,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
     using System.Text;
     using Obrotro.Ica.Tools.IcaConfiguration.Logging;
     using Obrotro.Ica.Tools.IcaConfiguration.PInvoke;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Wraps Windows Installer calls. Instance members log through the ILogger resolved at
