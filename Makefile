@@ -14,7 +14,7 @@ $(STUBS)/lib%.so: $(STUBS)/%.c
 	cc -shared -fPIC -O2 -o $@ $<
 
 test: build
-	registry=$$(mktemp -d) && MONO_REGISTRY_PATH=$$registry $(HOST_ENV) mono $(XUNIT) $(TESTS) -parallel none -noshadow; \
+	registry=$$(mktemp -d) && MONO_REGISTRY_PATH=$$registry $(HOST_ENV) timeout 900 mono $(XUNIT) $(TESTS) -parallel none -noshadow; \
 	status=$$?; rm -rf "$$registry"; exit $$status
 
 .PHONY: build test

@@ -30,8 +30,11 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
                 "<RemoveRegistryValues><RegistryValue Root=\"HKLM\" Key=\"" + TestKey + "\\Missing\" Name=\"Gone\"/>" +
                 "<RegistryValue Root=\"HKLM\" Key=\"" + TestKey + "\\Values\" Name=\"Gone\"/></RemoveRegistryValues>");
 
-            Assert.Equal(0, Run("/mode:CleanUp"));
+            var link = Path.Combine(Scratch, "cleanup.log");
 
+            Assert.Equal(0, Run("/mode:CleanUp", "/logfile:" + link));
+
+            Assert.Equal(File.ReadAllText(LogFile), File.ReadAllText(link));
             Assert.False(File.Exists(file));
             Assert.False(Directory.Exists(folder));
             Assert.Null(GetValue(TestKey + @"\Values", "Gone"));
