@@ -70,7 +70,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
         {
             ExecutionMode? mode = null;
             string logFile = null;
-            var switches = new List<KeyValuePair<Action<MainDataModel, bool>, bool>>();
+            var switches = new List<Action<MainDataModel>>();
             foreach (var arg in args)
             {
                 if (!arg.StartsWith("/"))
@@ -97,7 +97,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                 }
                 else if (Switches.TryGetValue(name, out setSwitch) && (value == null || bool.TryParse(value, out on)))
                 {
-                    switches.Add(new KeyValuePair<Action<MainDataModel, bool>, bool>(setSwitch, on));
+                    switches.Add(m => setSwitch(m, on));
                 }
                 else
                 {
@@ -138,9 +138,9 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                     model = new MainDataModel(container);
                     model.IsCommandLineExecution = true;
                     model.ExecutionMode = mode.Value;
-                    foreach (var setSwitch in switches)
+                    foreach (var applySwitch in switches)
                     {
-                        setSwitch.Key(model, setSwitch.Value);
+                        applySwitch(model);
                     }
 
                     // PreCleanUp runs before the agent is installed, CleanUp while it is removed,

@@ -88,12 +88,11 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
             SetValue(@"SOFTWARE\Obrotro\VirtualDesktopAgent", "ProductInstalled", (int)Product.ICA);
         }
 
-        protected string WriteCleanupFile(string name, string entries)
+        protected static void WriteCleanupFile(string name, string entries)
         {
             var folder = Path.Combine(ExeFolder, "cleanup");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, name), "<CleanUp xmlns=\"http://www.vendor.example\">" + entries + "</CleanUp>");
-            return Path.Combine(folder, name);
         }
     }
 }
