@@ -4,8 +4,8 @@
  * host: RegOpenKeyEx, RegGetValue and RegCloseKey, reading Mono's own file registry, so
  * that what Microsoft.Win32.Registry wrote under Mono is what they return.
  *
- * Mono's store: root = $MONO_REGISTRY_PATH, else /etc/mono/registry; HKEY_CURRENT_USER is
- * $HOME/.mono/registry/CurrentUser instead. A key HKLM\SOFTWARE\Foo is the folder
+ * Mono's store for the machine hives: root = $MONO_REGISTRY_PATH, else /etc/mono/registry
+ * (the program opens only HKEY_LOCAL_MACHINE this way). A key HKLM\SOFTWARE\Foo is the folder
  * <root>/LocalMachine/software/foo (each component lower-cased, ASCII only), its values are
  * in values.xml there, written like
  *     <values>
@@ -23,7 +23,6 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-#include <strings.h>
 #include <sys/stat.h>
 
 #define ERROR_SUCCESS 0L
@@ -33,11 +32,7 @@
 #define ERROR_MORE_DATA 234L
 
 #define REG_SZ 1u
-#define REG_EXPAND_SZ 2u
-#define REG_BINARY 3u
 #define REG_DWORD 4u
-#define REG_MULTI_SZ 7u
-#define REG_QWORD 11u
 
 #define KEY_MAGIC 0x4b455931u /* "KEY1" */
 
@@ -68,10 +63,6 @@ static char *base_dir(void *h)
     static const char *names[] = { "ClassesRoot", "CurrentUser", "LocalMachine", "Users",
                                    "PerformanceData", "CurrentConfig", "DynData" };
     int i = hive_index(h);
-    if (i == 1) {
-        const char *home = getenv("HOME");
-        return concat3(home ? home : "", "/.mono/registry/", names[i]);
-    }
     if (i >= 0) {
         const char *root = getenv("MONO_REGISTRY_PATH");
         return concat3(root && *root ? root : "/etc/mono/registry", "/", names[i]);
@@ -218,26 +209,18 @@ static char *attr(const char *p, const char *end, const char *attr)
     return NULL;
 }
 
-static int b64(int c)
-{
-    const char *t = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
-    const char *p = c ? strchr(t, c) : NULL;
-    return p ? (int)(p - t) : -1;
-}
-
 /*
- * Finds value `name` in values.xml text and writes its data into out (which has room for
- * the raw text plus 2 bytes): strings as they are, numbers as Mono wrote them (decimal),
- * string arrays as REG_MULTI_SZ (each string NUL-terminated, then one more NUL), byte arrays
- * base64-decoded. Returns the data length in bytes (with terminator) or -1 when missing.
+ * Finds value `name` in values.xml text and writes its text, NUL-terminated, into out (which
+ * has room for the raw text plus 1 byte): strings as they are, numbers as Mono wrote them
+ * (decimal). Returns the data length in bytes (with terminator) or -1 when missing.
  */
-static long find_value(char *xml, const char *name, int exact, char *out, unsigned *type)
+static long find_value(char *xml, const char *name, char *out, unsigned *type)
 {
     for (char *p = xml; (p = strstr(p, "<value")) != NULL; p++) {
         char *gt = strchr(p, '>');
         if (!gt || !isspace((unsigned char)p[6])) continue;
         char *n = attr(p, gt, "name"), *t = attr(p, gt, "type");
-        int match = n && (exact ? strcmp(n, name) == 0 : strcasecmp(n, name) == 0);
+        int match = n && strcmp(n, name) == 0;
         free(n);
         if (!match) { free(t); continue; }
         const char *body = gt + 1, *bend = body;
@@ -245,35 +228,10 @@ static long find_value(char *xml, const char *name, int exact, char *out, unsign
             char *e = strstr(body, "</value>");
             bend = e ? e : body;
         }
-        size_t len = 0;
-        *type = REG_SZ;
-        if (t && strcmp(t, "int") == 0) *type = REG_DWORD;
-        else if (t && strcmp(t, "qword") == 0) *type = REG_QWORD;
-        else if (t && strcmp(t, "expand") == 0) *type = REG_EXPAND_SZ;
-        else if (t && strcmp(t, "bytearray") == 0) *type = REG_BINARY;
-        else if (t && strcmp(t, "string-array") == 0) *type = REG_MULTI_SZ;
+        *type = t && strcmp(t, "int") == 0 ? REG_DWORD : REG_SZ;
         free(t);
-        if (*type == REG_MULTI_SZ) {
-            for (const char *s = body; (s = strstr(s, "<string")) && s < bend; ) {
-                const char *sgt = strchr(s, '>'), *se = strstr(s, "</string>");
-                if (sgt && sgt[-1] != '/' && se && se < bend)
-                    len += xml_decode(sgt + 1, (size_t)(se - sgt - 1), out + len);
-                out[len++] = '\0';
-                s = sgt ? sgt + 1 : bend;
-            }
-            out[len++] = '\0';
-        } else if (*type == REG_BINARY) {
-            unsigned acc = 0; int bits = 0;
-            for (const char *s = body; s < bend; s++) {
-                int v = b64(*s);
-                if (v < 0) continue;
-                acc = (acc << 6) | (unsigned)v;
-                if ((bits += 6) >= 8) { bits -= 8; out[len++] = (char)(acc >> bits); }
-            }
-        } else {
-            len = xml_decode(body, (size_t)(bend - body), out);
-            out[len++] = '\0';
-        }
+        size_t len = xml_decode(body, (size_t)(bend - body), out);
+        out[len++] = '\0';
         return (long)len;
     }
     return -1;
@@ -283,7 +241,7 @@ static long find_value(char *xml, const char *name, int exact, char *out, unsign
  * LONG RegGetValue(HKEY hkey, LPCSTR lpSubKey, LPCSTR lpValue, DWORD dwFlags, LPDWORD pdwType,
  *                  PVOID pvData, LPDWORD pcbData)
  * dwFlags (RRF_RT_* type restrictions) are ignored: the value is returned whatever its type.
- * The value name is matched exactly first, then case-insensitively (ASCII) as Windows does.
+ * The program reads DWORD and string values this way; the value name is matched exactly.
  */
 long RegGetValue(void *hKey, const char *lpSubKey, const char *lpValue, int dwFlags,
                  unsigned *pdwType, void *pvData, unsigned *pcbData)
@@ -301,12 +259,9 @@ long RegGetValue(void *hKey, const char *lpSubKey, const char *lpValue, int dwFl
     free(path);
     if (!xml)
         return ERROR_FILE_NOT_FOUND;
-    buf = malloc(strlen(xml) + 2);
-    if (buf) {
-        len = find_value(xml, lpValue ? lpValue : "", 1, buf, &type);
-        if (len < 0)
-            len = find_value(xml, lpValue ? lpValue : "", 0, buf, &type);
-    }
+    buf = malloc(strlen(xml) + 1);
+    if (buf)
+        len = find_value(xml, lpValue ? lpValue : "", buf, &type);
     free(xml);
     if (len < 0) {
         free(buf);
