@@ -110,6 +110,19 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
         }
 
         [Fact]
+        public void ConfigureLogsTheConfigurationAndSkipsRemoteDesktopGroupsOnAWorkstation()
+        {
+            MarkIcaInstalled();
+
+            Assert.Equal(0, Run("/mode:Configure", "/EnableFirewallPorts:false"));
+
+            var log = File.ReadAllText(LogFile);
+            Assert.Contains("No VDA Installation detected.", log);
+            Assert.Contains("IsWorkStationOs is True", log);
+            Assert.Contains("Skipping Remote Desktop Group settings on a Work Station OS.", log);
+        }
+
+        [Fact]
         public void ModesOnAnInstalledAgentFailWithoutIt()
         {
             var error = new StringWriter();
