@@ -2,7 +2,7 @@
 // (Microsoft.TeamFoundation.Common and Microsoft.TeamFoundation.Build.Common). It declares
 // only the types and members the program uses and contains no implementation. On Windows the
 // real interop assemblies and the firewall COM objects serve them; on this Linux host no COM
-// exists (see shared/HOST-NOTES.md beside the checkout). Enum values are those of netfw.h / icftypes.h.
+// exists (see README.md). Enum values are those of netfw.h / icftypes.h.
 
 using System.Collections;
 
