@@ -93,10 +93,10 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                     try
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(CleanUpList));
-                        // The stream is never disposed, so the file stays open until the stream is
-                        // finalized.
-                        FileStream reader = new FileStream(filename, FileMode.Open, FileAccess.Read);
-                        cleanupList = (CleanUpList)serializer.Deserialize(reader);
+                        using (FileStream reader = new FileStream(filename, FileMode.Open, FileAccess.Read))
+                        {
+                            cleanupList = (CleanUpList)serializer.Deserialize(reader);
+                        }
                         cleanupList._logger = logger;
                     }
                     catch (Exception ex)
@@ -147,7 +147,10 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                                 // OpenSubKey returns null for a missing key, so the call that
                                 // follows throws a NullReferenceException. The catch logs it as a
                                 // failed delete, and the loop goes on with the next entry.
-                                rootKey.OpenSubKey(removeRegistryValue.Key, true).DeleteValue(removeRegistryValue.Name);
+                                using (RegistryKey regKey = rootKey.OpenSubKey(removeRegistryValue.Key, true))
+                                {
+                                    regKey.DeleteValue(removeRegistryValue.Name);
+                                }
                                 _logger.LogInfo("  Deleted registry value: [" + removeRegistryValue.Root + "\\" + removeRegistryValue.Key + "]" + removeRegistryValue.Name);
                             }
                         }
@@ -181,12 +184,14 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                             // If found, open key and delete
                             if (rootKey != null)
                             {
-                                RegistryKey regKey = rootKey.OpenSubKey(removeRegistryKey.Key, true);
-                                if (regKey != null)
+                                using (RegistryKey regKey = rootKey.OpenSubKey(removeRegistryKey.Key, true))
                                 {
-                                    // DeleteSubKeyTree throws if SubKey does not exist, and that
-                                    // is logged as a failure.
-                                    regKey.DeleteSubKeyTree(removeRegistryKey.SubKey);
+                                    if (regKey != null)
+                                    {
+                                        // DeleteSubKeyTree throws if SubKey does not exist, and that
+                                        // is logged as a failure.
+                                        regKey.DeleteSubKeyTree(removeRegistryKey.SubKey);
+                                    }
                                 }
                                 // This is logged even when Key was missing and nothing was
                                 // deleted.
@@ -286,13 +291,24 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 
                             if (foundProcesses.Length >= 1)
                             {
-                                // If Kill throws, the remaining processes with the same name are
-                                // skipped for this entry.
+                                // A Kill that throws is logged, and the remaining processes with
+                                // the same name are still killed.
                                 foreach (Process process in foundProcesses)
                                 {
-                                    _logger.LogInfo("Attempting to kill Process [" + processToKill.Source + "]");
-                                    // Kill the process and continue
-                                    process.Kill();
+                                    using (process)
+                                    {
+                                        try
+                                        {
+                                            _logger.LogInfo("Attempting to kill Process [" + processToKill.Source + "]");
+                                            // Kill the process and continue
+                                            process.Kill();
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            _logger.LogError("  Failed to stop process: [" + processToKill.Source + "]");
+                                            _logger.LogError("  Exception: " + ex?.ToString());
+                                        }
+                                    }
                                 }
                             }
                             else
@@ -452,8 +468,6 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                     {
                         try
                         {
-                            // Nothing is deleted on a 32-bit operating system. The expand and
-                            // delete steps below sit inside the Is64BitOperatingSystem block.
                             expandedSource = removeFile.File;
                             // if this is a 64 bit operating system
                             // use the wow64file system redirect to get files loaded into 64 bit processes
@@ -463,14 +477,11 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                                 if (String.Compare(removeFile.Wow64Redir, "yes", StringComparison.OrdinalIgnoreCase) == 0)
                                 {
                                     // Wow64Redir "yes" with a 64-bit OS sends a %programfiles%
-                                    // path to the 32-bit Program Files folder. The prefix test
-                                    // ignores case, but Replace below is case-sensitive, so a path
-                                    // written as %ProgramFiles% passes the test and is left
-                                    // unchanged.
+                                    // path, in any letter case, to the 32-bit Program Files folder.
                                     if (string.Compare(expandedSource, 0, "%programfiles%", 0, "%programfiles%".Length, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
                                         // 32 bit file path
-                                        expandedSource = removeFile.File.Replace("%programfiles%", "%programfiles(x86)%");
+                                        expandedSource = "%programfiles(x86)%" + removeFile.File.Substring("%programfiles%".Length);
                                     }
 
                                 }
@@ -483,31 +494,29 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                                     if (string.Compare(expandedSource, 0, "%programfiles%", 0, "%programfiles%".Length, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
                                         // 64 bit file path
-                                        expandedSource = removeFile.File.Replace("%programfiles%", "%ProgramW6432%");
+                                        expandedSource = "%ProgramW6432%" + removeFile.File.Substring("%programfiles%".Length);
                                     }
 
-                                    // This is tested against the original File value, so a path
-                                    // can match both this prefix and %programfiles%. Both Replace
-                                    // calls start from removeFile.File, so this one overwrites the
-                                    // earlier result rather than adding to it.
+                                    // A path that had the %programfiles% prefix cannot have this
+                                    // one, so at most one rewrite applies.
                                     if (String.Compare(expandedSource, 0, "%systemroot%\\System32", 0, "%systemroot%\\System32".Length, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
                                         // 32 bit file path
-                                        expandedSource = removeFile.File.Replace("%systemroot%\\System32", "%systemroot%\\Sysnative");
+                                        expandedSource = "%systemroot%\\Sysnative" + removeFile.File.Substring("%systemroot%\\System32".Length);
                                     }
                                 }
+                            }
 
-                                // Here expandedSource is still unexpanded. Environment variables
-                                // are expanded only after the redirect rewrite, so %ProgramW6432%
-                                // and Sysnative can take effect.
-                                if (!string.IsNullOrEmpty(expandedSource))
+                            // Here expandedSource is still unexpanded. Environment variables
+                            // are expanded only after the redirect rewrite, so %ProgramW6432%
+                            // and Sysnative can take effect.
+                            if (!string.IsNullOrEmpty(expandedSource))
+                            {
+                                // Most likely the destination has environment variables in it. Expand the destination
+                                expandedSource = System.Environment.ExpandEnvironmentVariables(expandedSource);
+                                if (File.Exists(expandedSource))
                                 {
-                                    // Most likely the destination has environment variables in it. Expand the destination
-                                    expandedSource = System.Environment.ExpandEnvironmentVariables(expandedSource);
-                                    if (File.Exists(expandedSource))
-                                    {
-                                        File.Delete(expandedSource);
-                                    }
+                                    File.Delete(expandedSource);
                                 }
                             }
                         }
@@ -545,8 +554,9 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                                 // the 64-bit keys instead of being redirected to Wow6432Node.
                                 hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
                             }
+                            using (hklm)
+                            using (RegistryKey regKey = hklm.OpenSubKey(cleanUpRegistry.Key, true))
                             {
-                                RegistryKey regKey = hklm.OpenSubKey(cleanUpRegistry.Key, true);
                                 if (regKey != null)
                                 {
                                     // DeleteValue throws if the value is missing. The catch below
@@ -559,9 +569,6 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                                     _logger.LogError("  Failed to open registry key: [" + cleanUpRegistry.Key + "]");
                                 }
                             }
-                            // This is skipped when an exception is thrown, so the base key is then
-                            // left for the finalizer.
-                            hklm.Close();
                         }
                         catch (Exception ex)
                         {

@@ -472,25 +472,25 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 			() => portFriendlyDescription
 										  ))
 			{
-				FirewallConfiguration firewallConfiguration=new FirewallConfiguration(_container);
-
-				// When no group name is given, the rule is placed in the default firewall group.
-				if (groupName == null)
+				using (FirewallConfiguration firewallConfiguration=new FirewallConfiguration(_container))
 				{
-					groupName = Strings.AdvFirewallGroupName;
+					// When no group name is given, the rule is placed in the default firewall group.
+					if (groupName == null)
+					{
+						groupName = Strings.AdvFirewallGroupName;
+					}
+
+					firewallConfiguration.AddPortException(
+						portFriendlyName,
+						portFriendlyDescription,
+						port,
+						protocol,
+						groupName,
+						NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN);
+
+					_logger.LogInfo("{0} {1} {2}: New Port specified is opened in firewall and enabled",
+									portFriendlyName, port, protocol.ToString());
 				}
-
-				firewallConfiguration.AddPortException(
-					portFriendlyName,
-					portFriendlyDescription,
-					port,
-					protocol,
-					groupName,
-					NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN);
-
-				_logger.LogInfo("{0} {1} {2}: New Port specified is opened in firewall and enabled",
-								portFriendlyName, port, protocol.ToString());
-				firewallConfiguration.Dispose();
 			}
 		}
 
@@ -729,8 +729,8 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 
 					if (data.SetDisplayRequiredMode != -1)
 					{
-						// The view chosen here must match the one used when saving, or the value
-						// lands in a different key from the one it was read from.
+						// The value goes back to the view that matches the OS architecture, the one
+						// that the save reads first.
 						if (IsX64())
 							key = Registrykey64.OpenSubKey(Strings.RegKey_Graphics, true);
 						else
@@ -772,30 +772,33 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 					key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Strings.RegKey_ObrotroFilesInLogoffCheckSysModules, true);
 				}
 
-                if (key == null)
-                {
-                    return;
-                }
-
-                string value = key.GetValue(Strings.RegValueName_LogoffCheckSysModules) as string;
-
-				// LogoffCheckSysModules is a comma-separated list. For example, "a.exe" becomes
-				// "a.exe," followed by the executable name, and an empty value becomes just the
-				// name.
-				if (String.IsNullOrEmpty(value))
+				using (key)
 				{
-					value = Strings.ObrotroFilesExeName;
-				}
-				else if (value.Contains(Strings.ObrotroFilesExeName))
-				{
-					return;//The reg value is already there.
-				}
-				else
-				{
-					value = value + "," + Strings.ObrotroFilesExeName;
-				}
+                    if (key == null)
+                    {
+                        return;
+                    }
 
-				key.SetValue(Strings.RegValueName_LogoffCheckSysModules, value, RegistryValueKind.String);
+                    string value = key.GetValue(Strings.RegValueName_LogoffCheckSysModules) as string;
+
+					// LogoffCheckSysModules is a comma-separated list. For example, "a.exe" becomes
+					// "a.exe," followed by the executable name, and an empty value becomes just the
+					// name.
+					if (String.IsNullOrEmpty(value))
+					{
+						value = Strings.ObrotroFilesExeName;
+					}
+					else if (value.Contains(Strings.ObrotroFilesExeName))
+					{
+						return;//The reg value is already there.
+					}
+					else
+					{
+						value = value + "," + Strings.ObrotroFilesExeName;
+					}
+
+					key.SetValue(Strings.RegValueName_LogoffCheckSysModules, value, RegistryValueKind.String);
+				}
 			}
 			catch (Exception ex)
 			{
@@ -851,10 +854,10 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 					SaveRegistry(RegKeyHdxUniversalPrintDriversHKLM, HdxUniversalPrintDriversFilePath, filesList);
 					SaveRegistry(RegKeyHdxCtxExceptionHandlerHKLM, HdxCtxExceptionHandlerFilePath, filesList);
 
-					// When a value is absent, the defaults 10 and 99 are stored and later written
-					// back by the restore path.
-					data.AnonymousUserIdleTime = (int) Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Obrotro", "AnonymousUserIdleTime", 10);
-					data.MaxAnonymousUsers = (int) Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Obrotro", "MaxAnonymousUsers", 99);
+					// When a value or its key is absent, the defaults 10 and 99 are stored and later
+					// written back by the restore path.
+					data.AnonymousUserIdleTime = (int) (Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Obrotro", "AnonymousUserIdleTime", 10) ?? 10);
+					data.MaxAnonymousUsers = (int) (Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Obrotro", "MaxAnonymousUsers", 99) ?? 99);
 
 					if (checkregLogoffCheckSysModules())
 						data.RegLogoffCheckSysModules = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Obrotro\wfshell\TWI", Strings.RegValueName_LogoffCheckSysModules, null).ToString();
@@ -988,15 +991,14 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 						data.SaveRsopToRegistry = -1;
 					}
 
-					// The value is accepted if it is present in either view, but it is read from
-					// the view that matches the OS architecture. If that view's key lacks the
-					// value, the read fails.
+					// The value is accepted if it is present in either view, and it is read from
+					// the view that holds it, the 64-bit one first.
 					if (checkSetDisplayRequiredModex64Valuepresent() || checkSetDisplayRequiredModex86Valuepresent())
 					{
-						if (IsX64())
+						if (checkSetDisplayRequiredModex64Valuepresent())
 							key = Registrykey64.OpenSubKey(Strings.RegKey_Graphics, false);
 						else
-							key = Registrykey32.OpenSubKey(Strings.RegKey_Graphics, false);
+							key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Strings.RegKey_Graphics, false);
 
 						data.SetDisplayRequiredMode = (int) key.GetValue(Strings.RegValueName_SetDisplayRequiredMode);
 						_logger.LogInfo("Registry key:{0}, value name:{1}, retrieved value:{2}", Strings.RegKey_Graphics, Strings.RegValueName_SetDisplayRequiredMode, data.SetDisplayRequiredMode);
@@ -1352,18 +1354,20 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 		{
 			DirectoryEntry group = null;
 			// The caller owns the returned entry. A null return means the group was not found.
-			DirectoryEntry computer = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer");
-			try
+			using (DirectoryEntry computer = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer"))
 			{
-				group = computer.Children.Find(groupName, "group");
-			}
-			catch (Exception ex)
-			{
-				// Only the "group not found" code is mapped to null. Any other failure also ends
-				// with group still null, so callers cannot tell the two cases apart.
-				if (((COMException) ex).ErrorCode == ErrorGroupNotFound)
+				try
 				{
-					group = null;
+					group = computer.Children.Find(groupName, "group");
+				}
+				catch (Exception ex)
+				{
+					// Only the "group not found" code is mapped to null. Any other failure also ends
+					// with group still null, so callers cannot tell the two cases apart.
+					if (((COMException) ex).ErrorCode == ErrorGroupNotFound)
+					{
+						group = null;
+					}
 				}
 			}
 			return group;

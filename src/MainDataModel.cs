@@ -560,18 +560,24 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                  // the paths it lists resolve against the native system folders rather than the
                  // WOW64-redirected ones. It is turned back on below with the value saved here.
                  _nativeWindows.DisableFileSystemRedirection(ref wow64Value);
-                // A missing cleanup.xml, or one that ReadFile returns as null, is not an error.
-                // The step just does nothing.
-                if (System.IO.File.Exists(cfile))
+                try
                 {
-                    _logger.LogFunction(ClassName, "DoCleanUp", "  CleanUp File: " + cfile);
-                    var cleanUpFile = CleanUpList.ReadFile(cfile, _logger);
-                    if (cleanUpFile != null)
+                    // A missing cleanup.xml, or one that ReadFile returns as null, is not an error.
+                    // The step just does nothing.
+                    if (System.IO.File.Exists(cfile))
                     {
-                        cleanUpFile.CleanUp();
+                        _logger.LogFunction(ClassName, "DoCleanUp", "  CleanUp File: " + cfile);
+                        var cleanUpFile = CleanUpList.ReadFile(cfile, _logger);
+                        if (cleanUpFile != null)
+                        {
+                            cleanUpFile.CleanUp();
+                        }
                     }
                 }
-                _nativeWindows.RevertFileSystemRedirection(wow64Value);
+                finally
+                {
+                    _nativeWindows.RevertFileSystemRedirection(wow64Value);
+                }
             }
 
         }
@@ -587,16 +593,22 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                  // Same redirection handling as DoCleanUp, here for precleanup.xml, which goes
                  // through PreCleanUp instead of CleanUp.
                  _nativeWindows.DisableFileSystemRedirection(ref wow64Value);
-                if (System.IO.File.Exists(cfile))
+                try
                 {
-                    _logger.LogFunction(ClassName, "DoPreCleanUp", "  PreCleanUp File: " + cfile);
-                    var cleanUpFile = CleanUpList.ReadFile(cfile, _logger);
-                    if (cleanUpFile != null)
+                    if (System.IO.File.Exists(cfile))
                     {
-                        cleanUpFile.PreCleanUp();
+                        _logger.LogFunction(ClassName, "DoPreCleanUp", "  PreCleanUp File: " + cfile);
+                        var cleanUpFile = CleanUpList.ReadFile(cfile, _logger);
+                        if (cleanUpFile != null)
+                        {
+                            cleanUpFile.PreCleanUp();
+                        }
                     }
                 }
-                _nativeWindows.RevertFileSystemRedirection(wow64Value);
+                finally
+                {
+                    _nativeWindows.RevertFileSystemRedirection(wow64Value);
+                }
             }
         }
 
@@ -658,16 +670,16 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                 }
                 catch(System.ComponentModel.Win32Exception w32Ex)
                 {
-                       if (w32Ex.ErrorCode == (unchecked((int)0x80004005)))
+                       if (w32Ex.NativeErrorCode == 1223)
                        {
-                        //Error Code 0x80004005 (-2147467259)  Unspecified Error
+                        //Error Code 1223 (ERROR_CANCELLED)  The operation was canceled by the user
                         // Thrown when the user did not choose a file to ru.  Safe to eat when caused by the UAC dialog box
                            return;
                        }
                        else
                        {
-                           // Any Win32 error other than 0x80004005 is logged and passed to the
-                           // caller.
+                           // Any Win32 error other than ERROR_CANCELLED is logged and passed to
+                           // the caller.
                            _logger.LogException(w32Ex);
                            throw;
                        }

@@ -52,6 +52,16 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
             var process = Process.Start(program, "60");
             var file = Path.Combine(Scratch, "file.txt");
             File.WriteAllText(file, "x");
+            // %ProgramFiles% in any letter case goes to the 32-bit folder with Wow64Redir="yes",
+            // else to the 64-bit one.
+            var folders = new[] { "ProgramFiles", "programfiles(x86)", "ProgramW6432" }.Select(name =>
+            {
+                var folder = Directory.CreateDirectory(Path.Combine(Scratch, name)).FullName;
+                Environment.SetEnvironmentVariable(name, folder);
+                File.WriteAllText(Path.Combine(folder, "redirected.txt"), "x");
+                File.WriteAllText(Path.Combine(folder, "native.txt"), "x");
+                return folder;
+            }).ToArray();
             SetValue(TestKey + @"\Rds\Sub", "Value", 1);
             SetValue(TestKey + @"\Values", "Gone", 1);
             SetValue(TestKey + @"\Values", "Kept", 2);
@@ -59,7 +69,8 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
                 "<PreCleanUpProcesses><PreCleanUpProcess Source=\"icatestsleeper\"/></PreCleanUpProcesses>" +
                 "<PreCleanUpServices><PreCleanUpService ServiceName=\"IcaTestService\"/></PreCleanUpServices>" +
                 "<PreCleanUpRdsKeys><PreCleanUpRdsRegistryKey Root=\"HKLM\" Key=\"" + TestKey + "\\Rds\"/></PreCleanUpRdsKeys>" +
-                "<PreCleanUpFiles><PreCleanUpFile File=\"" + file + "\"/></PreCleanUpFiles>" +
+                "<PreCleanUpFiles><PreCleanUpFile File=\"" + file + "\"/><PreCleanUpFile File=\"%ProgramFiles%/redirected.txt\" Wow64Redir=\"yes\"/>" +
+                "<PreCleanUpFile File=\"%ProgramFiles%/native.txt\"/></PreCleanUpFiles>" +
                 "<PreCleanUpRegistry><PreCleanUpKeyName Key=\"" + TestKey + "\\Values\" ValueName=\"Gone\"/></PreCleanUpRegistry>");
 
             try
@@ -75,6 +86,8 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
                 }
             }
             Assert.False(File.Exists(file));
+            Assert.Equal(new[] { true, false, true }, folders.Select(folder => File.Exists(Path.Combine(folder, "redirected.txt"))));
+            Assert.Equal(new[] { true, true, false }, folders.Select(folder => File.Exists(Path.Combine(folder, "native.txt"))));
             Assert.Null(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(TestKey + @"\Rds"));
             Assert.Null(GetValue(TestKey + @"\Values", "Gone"));
             Assert.Equal(2, GetValue(TestKey + @"\Values", "Kept"));
