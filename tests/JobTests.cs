@@ -138,19 +138,27 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
         [Fact]
         public void ModesOnAnInstalledAgentFailWithoutIt()
         {
-            var error = new StringWriter();
-            var standardError = Console.Error;
-            Console.SetError(error);
-            try
+            // Without the agent's key, then with the key but no ProductInstalled value.
+            foreach (var withKey in new[] { false, true })
             {
-                Assert.Equal(1, Run("/mode:Upgrade"));
+                if (withKey)
+                {
+                    SetValue(@"SOFTWARE\Obrotro\VirtualDesktopAgent", "Other", 1);
+                }
+                var error = new StringWriter();
+                var standardError = Console.Error;
+                Console.SetError(error);
+                try
+                {
+                    Assert.Equal(1, Run("/mode:Upgrade"));
+                }
+                finally
+                {
+                    Console.SetError(standardError);
+                }
+                Assert.Contains("is not installed", error.ToString());
+                Assert.DoesNotContain("DoReadConfiguration", File.ReadAllText(LogFile));
             }
-            finally
-            {
-                Console.SetError(standardError);
-            }
-            Assert.Contains("is not installed", error.ToString());
-            Assert.DoesNotContain("DoReadConfiguration", File.ReadAllText(LogFile));
         }
 
         [Fact]

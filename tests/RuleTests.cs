@@ -153,6 +153,25 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Tests
                 "   << Inner.Name() => \"abc\"",
                 "<< Outer.Run()"
             }, lines);
+
+            // A plain line is written as it is, braces included.
+            var plainFile = Path.Combine(Scratch, "plain.log");
+            using (var logger = new FileLogger(plainFile))
+            {
+                logger.WriteLine("{\"a\": 1}");
+            }
+            Assert.Equal(new[] { "{\"a\": 1}" }, File.ReadAllLines(plainFile));
+        }
+
+        [Fact]
+        public void RunProcessReturnsAllOfALongOutput()
+        {
+            // More than a pipe holds, on both streams.
+            var results = ShellUtil.RunProcess("/bin/sh", "-c \"seq 20000; seq 20000 >&2; exit 3\"", Scratch, TimeSpan.FromSeconds(20));
+
+            Assert.Equal(3, results.ExitCode);
+            Assert.EndsWith("\n20000\n", results.StdOut);
+            Assert.Equal(results.StdOut, results.StdError);
         }
 
         [Fact]

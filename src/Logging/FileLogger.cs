@@ -34,11 +34,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Logging
 
         #region Protected Methods
 
-        /// <summary>
-        /// The message is used as the format string here, so literal braces in it must be doubled
-        /// or String.Format throws.
-        /// </summary>
-        protected override void WriteLineCore(string message) { Write(false, message); }
+        protected override void WriteLineCore(string message) { Write(false, "{0}", message); }
 
         protected override void LogInfoCore(string message) { Write(true, InfoMessageFormat, message); }
 

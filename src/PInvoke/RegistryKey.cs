@@ -74,7 +74,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.PInvoke
 
             IntPtr readKeyHandle;
             int readKeyHR = Win32Native.RegOpenKeyEx(_hkey.DangerousGetHandle(), subKeyName, 0, rights, out readKeyHandle);
-            var safeRegistryHandle = new Win32Native.SafeRegistryHandle(readKeyHandle, _isPerfData);
+            var safeRegistryHandle = new Win32Native.SafeRegistryHandle(readKeyHandle, true);
             // Access denied and bad impersonation throw; any other failure, such as a missing
             // subkey, returns null, so callers must check.
             if (readKeyHR == Win32Native.ERROR_SUCCESS && !safeRegistryHandle.IsInvalid)
@@ -124,7 +124,8 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.PInvoke
         }
 
         /// <summary>
-        /// Gets the value with the specified name from this key.
+        /// Gets the string value with the specified name from this key, or null when there is no
+        /// such value.
         /// </summary>
         public string GetValue(string name)
         {
@@ -132,14 +133,22 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.PInvoke
             // The size is in bytes, so at most 255 UTF-16 characters plus the terminator fit.
             uint buffSize = 512;
             var dataBuf = new StringBuilder((int)buffSize);
-            Win32Native.RegGetValue(
+            int hr = Win32Native.RegGetValue(
                 _hkey.DangerousGetHandle(),
                 null,
                 name,
-                RegistryValueKind.String,
+                Win32Native.RRF_RT_REG_SZ,
                 out vType,
                 dataBuf,
                 ref buffSize);
+            if (hr == Win32Native.ERROR_FILE_NOT_FOUND)
+            {
+                return null;
+            }
+            if (hr != Win32Native.ERROR_SUCCESS)
+            {
+                throw new Win32Exception(hr);
+            }
 
             return dataBuf.ToString();
         }
@@ -149,7 +158,11 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.PInvoke
         /// </summary>
         public void DeleteValue(string name)
         {
-            Win32Native.RegDeleteValue(_hkey.DangerousGetHandle(), name);
+            int hr = Win32Native.RegDeleteValue(_hkey.DangerousGetHandle(), name);
+            if (hr != Win32Native.ERROR_SUCCESS)
+            {
+                throw new Win32Exception(hr);
+            }
         }
 
         private static class Win32Native
@@ -182,7 +195,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.PInvoke
             internal static extern int RegSetValueEx(IntPtr hKey, string lpValueName, int Reserved, RegistryValueKind dwType, ref int lpData, int cbData);
 
             [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
-            internal static extern long RegGetValue(IntPtr hKey, string lpSubKey, string lpValue, RegistryValueKind dwFlags, out uint lpType, StringBuilder pvData, ref uint lpcbData);
+            internal static extern int RegGetValue(IntPtr hKey, string lpSubKey, string lpValue, uint dwFlags, out uint lpType, StringBuilder pvData, ref uint lpcbData);
 
             [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
             internal static extern int RegDeleteValue(IntPtr hKey, string lpValueName);
@@ -212,8 +225,13 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.PInvoke
             }
 
             internal const int ERROR_SUCCESS = 0x0;
+            internal const int ERROR_FILE_NOT_FOUND = 2;
             internal const int ERROR_ACCESS_DENIED = 5;
             internal const int ERROR_BAD_IMPERSONATION_LEVEL = 1346;
+            /// <summary>
+            /// RegGetValue's type restriction for REG_SZ values.
+            /// </summary>
+            internal const uint RRF_RT_REG_SZ = 0x2;
         }
 
         ~RegistryKey()

@@ -14,10 +14,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
     public enum WindowsServiceStatus
     {
         None = 0,
-        /// <summary>
-        /// Shares the value 0 with None, so the two compare equal and cannot be told apart.
-        /// </summary>
-        ServiceNotFound = 0,
+        ServiceNotFound = 4,
         Successful = 1,
         Failed = 2,
         TimedOut = 3

@@ -139,9 +139,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                     if (res != 0)
                     {
                         throw new ArgumentException(
-                            string.Format(
-                                CultureInfo.CurrentCulture,
-                                Strings.ErrorOpeningMSIPackage(res.ToString(CultureInfo.CurrentCulture), packagePath)));
+                            Strings.ErrorOpeningMSIPackage(res.ToString(CultureInfo.CurrentCulture), packagePath));
                     }
                 }
             }
@@ -190,6 +188,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 {
                     string message = string.Format(
                         CultureInfo.CurrentCulture, 
+                        "{0} {1}",
                         Strings.MissingPackage(packagePath), 
                         argument.Message);
 

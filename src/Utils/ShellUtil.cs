@@ -4,6 +4,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
     using System.Diagnostics;
     using System.IO;
     using System.ServiceProcess;
+    using System.Threading.Tasks;
     using Obrotro.Ica.Tools.IcaConfiguration.Exceptions;
 
     /// <summary>
@@ -17,7 +18,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
         /// <param name="exitCode">The exit code.</param>
         /// <param name="stdOut">The standard out.</param>
         /// <param name="stdErr">The standard err.</param>
-        public ShellResults(int exitCode, StreamReader stdOut, StreamReader stdErr)
+        public ShellResults(int exitCode, TextReader stdOut, TextReader stdErr)
         {
             ExitCode = exitCode;
             // Both streams are read to the end here, so the strings hold all captured output once
@@ -85,6 +86,10 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 using (StreamReader stdOut = process.StandardOutput)
                 using (StreamReader stdError = process.StandardError)
                 {
+                    // Both pipes are drained while the process runs, so a child that writes more
+                    // than a pipe holds is not blocked.
+                    Task<string> stdOutText = stdOut.ReadToEndAsync();
+                    Task<string> stdErrorText = stdError.ReadToEndAsync();
                     // On timeout the process is killed and nothing it wrote is returned.
                     if (process.WaitForExit((int)timeout.TotalMilliseconds) == false)
                     {
@@ -96,7 +101,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
 
                     // ExitCode is only readable after exit, which the successful wait above
                     // ensures.
-                    return new ShellResults(process.ExitCode, stdOut, stdError);
+                    return new ShellResults(process.ExitCode, new StringReader(stdOutText.Result), new StringReader(stdErrorText.Result));
                 }
             }
         }

@@ -89,16 +89,18 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
             // Keyed by input position, so results line up with serviceNames even when a name
             // appears twice.
             Dictionary<int, ServiceController> serviceControllers = new Dictionary<int, ServiceController>(serviceNames.Length);
+            List<ServiceController> created = new List<ServiceController>(serviceNames.Length);
 
             // start all services
             for (int index = 0; index < serviceNames.Length; index++)
             {
                 ServiceController service = new ServiceController(serviceNames[index]);
+                created.Add(service);
 
-                // Missing services are reported as None and not waited on.
+                // Missing services are reported as ServiceNotFound and not waited on.
                 if (!DoesServiceExist(service))
                 {
-                    result[index] = WindowsServiceStatus.None;
+                    result[index] = WindowsServiceStatus.ServiceNotFound;
                     continue;
                 }
 
@@ -178,6 +180,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 }
             }
 
+            created.ForEach(service => service.Dispose());
             return result;
         }
 
@@ -242,15 +245,17 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
 
             WindowsServiceStatus[] result = new WindowsServiceStatus[serviceNames.Length];
             Dictionary<int, ServiceController> serviceControllers = new Dictionary<int, ServiceController>(serviceNames.Length);
+            List<ServiceController> created = new List<ServiceController>(serviceNames.Length);
 
             // stop all services
             for (int index = 0; index < serviceNames.Length; index++)
             {
                 ServiceController service = new ServiceController(serviceNames[index]);
+                created.Add(service);
 
                 if (!DoesServiceExist(service))
                 {
-                    result[index] = WindowsServiceStatus.None;
+                    result[index] = WindowsServiceStatus.ServiceNotFound;
                     continue;
                 }
 
@@ -315,6 +320,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 }
             }
 
+            created.ForEach(service => service.Dispose());
             return result;
         }
 
@@ -381,14 +387,21 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 throw new ArgumentNullException("serviceNames");
             }
 
-            // Unlike Start and Stop, every name is polled without an existence check first.
+            // As in Start and Stop, a missing service is reported as ServiceNotFound and not polled.
             WindowsServiceStatus[] result = new WindowsServiceStatus[serviceNames.Length];
             Dictionary<int, ServiceController> serviceControllers = new Dictionary<int, ServiceController>(serviceNames.Length);
+            List<ServiceController> created = new List<ServiceController>(serviceNames.Length);
 
             // create a controller for each service
             for (int index = 0; index < serviceNames.Length; index++)
             {
                 ServiceController service = new ServiceController(serviceNames[index]);
+                created.Add(service);
+                if (!DoesServiceExist(service))
+                {
+                    result[index] = WindowsServiceStatus.ServiceNotFound;
+                    continue;
+                }
                 serviceControllers.Add(index, service);
             }
 
@@ -423,6 +436,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 }
             }
 
+            created.ForEach(service => service.Dispose());
             return result;
         }
 
@@ -494,8 +508,8 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 // succeeds if the service exists, install is defined by a successful registration,
                 using (ServiceController service = new ServiceController(serviceName))
                 {
-                    var status = service.Status;
-                    if (status == ServiceControllerStatus.Running)
+                    // A service that is not installed is not running.
+                    if (DoesServiceExist(service) && service.Status == ServiceControllerStatus.Running)
                     {
                         return true;
                     }

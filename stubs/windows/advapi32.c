@@ -243,8 +243,8 @@ static long find_value(char *xml, const char *name, char *out, unsigned *type)
  * dwFlags (RRF_RT_* type restrictions) are ignored: the value is returned whatever its type.
  * The program reads DWORD and string values this way; the value name is matched exactly.
  */
-long RegGetValue(void *hKey, const char *lpSubKey, const char *lpValue, int dwFlags,
-                 unsigned *pdwType, void *pvData, unsigned *pcbData)
+int RegGetValue(void *hKey, const char *lpSubKey, const char *lpValue, int dwFlags,
+                unsigned *pdwType, void *pvData, unsigned *pcbData)
 {
     (void)dwFlags;
     char *dir, *path, *xml, *buf;
