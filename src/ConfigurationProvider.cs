@@ -993,9 +993,10 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 
 					// The value is accepted if it is present in either view, and it is read from
 					// the view that holds it, the 64-bit one first.
-					if (checkSetDisplayRequiredModex64Valuepresent() || checkSetDisplayRequiredModex86Valuepresent())
+					bool setDisplayRequiredModex64 = checkSetDisplayRequiredModex64Valuepresent();
+					if (setDisplayRequiredModex64 || checkSetDisplayRequiredModex86Valuepresent())
 					{
-						if (checkSetDisplayRequiredModex64Valuepresent())
+						if (setDisplayRequiredModex64)
 							key = Registrykey64.OpenSubKey(Strings.RegKey_Graphics, false);
 						else
 							key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Strings.RegKey_Graphics, false);

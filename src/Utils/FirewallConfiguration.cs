@@ -180,7 +180,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Utils
                 if (this.IsAdvanceFirewallSupported)
                     AddRuleToAdvancedFirewall(name, null, description, allowedPorts, protocol, groupName, direction);
                 else
-                    // The legacy interface takes one port an exception, so each listed port is added.
+                    // The legacy interface takes one port per exception, so each listed port is added.
                     foreach (String port in allowedPorts.Split(','))
                         this.FWAddPortExceptionSimple(name, Int32.Parse(port, numberFormatInfo), protocol);
             }
