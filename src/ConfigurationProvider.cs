@@ -113,9 +113,9 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
         /// </summary>
         private string HdxFlashHKLMx64FilePath = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir", EnvironmentVariableTarget.Machine) + @"\Temp", System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]) + @".hdxFlashHKLMx64.reg");
         /// <summary>
-        /// Despite its field name, this file receives the export of the HKLM Flash key.
+        /// This file receives the export of the HKLM Flash key.
         /// </summary>
-        private string HdxFlashHKCUx64FilePath = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir", EnvironmentVariableTarget.Machine) + @"\Temp", System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]) + @".hdxFlashHKLM.reg");
+        private string HdxFlashHKLMFilePath = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir", EnvironmentVariableTarget.Machine) + @"\Temp", System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]) + @".hdxFlashHKLM.reg");
         private string HdxFlashHKCUFilePath = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir", EnvironmentVariableTarget.Machine) + @"\Temp", System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]) + @".hdxFlashHKCU.reg");
         private string HdxAudioHKLMx64FilePath = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir", EnvironmentVariableTarget.Machine) + @"\Temp", System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]) + @".hdxAudioHKLMx64.reg");
         private string HdxAudioHKLMFilePath = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir", EnvironmentVariableTarget.Machine) + @"\Temp", System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]) + @".hdxAudioHKLM.reg");
@@ -174,13 +174,13 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
                                 PInvoke.RegistryKey icaKey = hkmlx64Key.OpenSubKey(Strings.RegKey_VirtualDesktopAgent, false);
                                 if (icaKey != null)
                                 {
-									string valueName = icaKey.GetValue(Strings.KeyName_ProductInstalled);
-									_logger.LogInfo("KeyName_ProductInstalled is " + valueName);
+									string productInstalled = icaKey.GetValue(Strings.KeyName_ProductInstalled);
+									_logger.LogInfo("KeyName_ProductInstalled is " + productInstalled);
                                     // The value is read as a string and converted with
                                     // Convert.ToInt16. A null value converts to 0, and a
                                     // non-numeric string throws FormatException, which is logged
                                     // and rethrown.
-                                    returnValue = functionLog.ReturnValue = Convert.ToInt16(valueName) == (int) Product.ICA;
+                                    returnValue = functionLog.ReturnValue = Convert.ToInt16(productInstalled) == (int) Product.ICA;
                                 }
                             }
                             catch (Exception ex)
@@ -526,9 +526,9 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 			// it.
 			if (preferences.HdxRegistryConfigFiles != null)
 			{
-				foreach (var x in preferences.HdxRegistryConfigFiles)
+				foreach (var filePath in preferences.HdxRegistryConfigFiles)
 				{
-					_logger.LogInfo("Hdx Reg file: " + x);
+					_logger.LogInfo("Hdx Reg file: " + filePath);
 				}
 			}
 			_logger.LogInfo("ObrotroFilesPresent is " + preferences.ObrotroFilesPresent.ToString());
@@ -842,7 +842,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 
 					// The 32-bit-only exports above run only on 64-bit Windows. These run on both
 					// architectures.
-					SaveRegistry(RegKeyHdxFlashHKLM, HdxFlashHKCUx64FilePath, filesList);
+					SaveRegistry(RegKeyHdxFlashHKLM, HdxFlashHKLMFilePath, filesList);
 					SaveRegistry(RegKeyHdxFlashHKCU, HdxFlashHKCUFilePath, filesList);
 					SaveRegistry(RegKeyHdxAudioHKLM, HdxAudioHKLMFilePath, filesList);
 					SaveRegistry(RegKeyHdxAudioHKLM1, HdxAudioHKLM1FilePath, filesList);
@@ -1271,7 +1271,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 			string passwd = string.Empty;
 			DirectoryEntry newUser = null;
 			// This holds the combined user flags that are written as UserFlags below.
-			int NO_DELETE_FLAG = 0;
+			int userFlags = 0;
 
 			try
 			{
@@ -1283,15 +1283,15 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 				newUser.Invoke("SetPassword", new object[] { passwd });
 				newUser.Invoke("Put", new object[] { "Description", Strings.AnonymousUsersComment });
 
-				NO_DELETE_FLAG = 0;
+				userFlags = 0;
 				// The user flags are combined bit by bit: 0x0001 | 0x0200 | 0x10000 | 0x0040 =
 				// 0x10241. That value is then written to UserFlags in one Put, so every bit has to
 				// be set before that call.
-				NO_DELETE_FLAG |= AdsUfScript;
-				NO_DELETE_FLAG |= AdsUfNormalAccount;
-				NO_DELETE_FLAG |= AdsUfDontExpirePasswd;
-				NO_DELETE_FLAG |= AdsUfPasswdCantChange;
-				newUser.Invoke("Put", new object[] { "UserFlags", NO_DELETE_FLAG });
+				userFlags |= AdsUfScript;
+				userFlags |= AdsUfNormalAccount;
+				userFlags |= AdsUfDontExpirePasswd;
+				userFlags |= AdsUfPasswdCantChange;
+				newUser.Invoke("Put", new object[] { "UserFlags", userFlags });
 				newUser.CommitChanges();
 			}
 			catch (Exception ex)
