@@ -262,7 +262,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration
 
         public void EndCommit(IAsyncResult asyncResult)
         {
-			((AsyncResultNoResult)(object)asyncResult).EndInvoke();
+			((AsyncResultNoResult)asyncResult).EndInvoke();
         }
 
         private void AsyncCommit(object asyncResult)

@@ -289,21 +289,20 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Logging
       var builder = new StringBuilder();
       for (int i = 0; i < funcParams.Length; i++)
       {
-        var obj = funcParams[i].Compile().Invoke();
+        var value = funcParams[i].Compile().Invoke();
 
-        string s;
-        if (obj == null)
+        string formattedValue;
+        if (value == null)
         {
-          s = "null";
+          formattedValue = "null";
         }
-        else if (obj is string)
+        else if (value is string)
         {
-          var str = (string)obj;
-          s = "\"" + str + "\"";
+          formattedValue = "\"" + (string)value + "\"";
         }
         else
         {
-          s = obj.ToString();
+          formattedValue = value.ToString();
         }
 
         if (i != 0)
@@ -313,7 +312,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Logging
 
         builder.Append(TypeInspection.NameOf(funcParams[i]));
         builder.Append(": ");
-        builder.Append(s);
+        builder.Append(formattedValue);
       }
 
       return builder.ToString();

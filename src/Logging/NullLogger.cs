@@ -73,7 +73,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Logging
         {
             return NullFunctionLogger.Instance;
         }
-        public IFunctionLogger LogFunction(string className, string format, params object[] args)
+        public IFunctionLogger LogFunction(string className, string functionName, params object[] funcParams)
         {
             return NullFunctionLogger.Instance;
         }
@@ -90,7 +90,7 @@ namespace Obrotro.Ica.Tools.IcaConfiguration.Logging
         {
             return NullFunctionLogger<T>.Instance;
         }
-        public IFunctionLogger<T> LogFunction<T>(string className, string format, params object[] args)
+        public IFunctionLogger<T> LogFunction<T>(string className, string functionName, params object[] funcParams)
         {
             return NullFunctionLogger<T>.Instance;
         }
